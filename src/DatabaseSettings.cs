@@ -64,9 +64,8 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Returns the value after the first pattern found, up to the next ';'. Matching is
-		/// case-sensitive, and a value with no trailing ';' yields an empty string, e.g.
-		/// "SERVER=a;DATABASE=b" gives "" for DATABASE.
+		/// Returns the value after the first pattern found, up to the next ';' or the end of the
+		/// string. Matching is case-sensitive.
 		/// </summary>
 		public static string GetFromConnectionString(string connectionString,string[] patterns)
 		{
@@ -77,7 +76,7 @@ namespace Common
 				{
 					ix+=pattern.Length;
 					int ix2=connectionString.IndexOf(';',ix);
-					return ix2>0 ? connectionString.Substring(ix,ix2-ix) : string.Empty;
+					return ix2>0 ? connectionString.Substring(ix,ix2-ix) : connectionString.Substring(ix);
 				}
 			}
 			return string.Empty;

@@ -93,7 +93,7 @@ namespace Common
 			double tempK=273.15+tempC;
 			// e is the log of saturation vapour pressure in Pa at tempK; xv is the vapour mole
 			// fraction.
-			double e=0.00012811805*tempK*tempK-0.01950987*tempK+34.04926034-6353.631/tempK;
+			double e=0.000012811805*tempK*tempK-0.01950987*tempK+34.04926034-6353.631/tempK;
 			double xv=humiPct/100.0*Math.Exp(e)/pressurePa;
 			double rho=0.00348353*pressurePa*(1.0-0.378*xv)/tempK;
 			return (float)rho;

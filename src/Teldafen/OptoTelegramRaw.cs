@@ -273,9 +273,9 @@ namespace Common.Teldafen
             else
             {
                 // Masking to 24 bits prints a negative EMF as its original 6-digit hex field.
-                // Milliseconds are padded to 4 digits, so 5 ms prints as 0005.
+                // Milliseconds are padded to 3 digits, so 5 ms prints as 005.
                 return String.Format("{0}:{1}:{2}.{3}\t{4} :\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}\t{22}",
-                    DateTime.Hour.ToString("D2"), DateTime.Minute.ToString("D2"), DateTime.Second.ToString("D2"), DateTime.Millisecond.ToString("D4"),
+                    DateTime.Hour.ToString("D2"), DateTime.Minute.ToString("D2"), DateTime.Second.ToString("D2"), DateTime.Millisecond.ToString("D3"),
                     this.Counter,
                     (this.EmfRaw&0xFFFFFF).ToString("X6"), this.MagneticFieldRaw.ToString("X4"), this.FlowRaw.ToString("X4"), this.VolumeRaw.ToString("X6"), this.Impedance.ToString("X4"), this.Timestamp.ToString("X8"),
                     this.CheckSum.ToString("X2"), this.EMF().ToString("F4", culture), this.MagneticField().ToString("F0", culture),
