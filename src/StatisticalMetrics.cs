@@ -260,7 +260,7 @@ namespace Common
 
 			float Prelim_Err1=Prelim_Err[Prelim_Err.Length/4];		// calculate Efficiency vector statistics
 			float Prelim_Err3=Prelim_Err[3*Prelim_Err.Length/4];
-			int ErrCount=Prelim_Err.Length/2;
+			int ErrCount=3*Prelim_Err.Length/4-Prelim_Err.Length/4;
 			float ErrorSum=0;
 			float ErrorSumSq=0;
 			for(int i=Prelim_Err.Length/4; i<3*Prelim_Err.Length/4; i++)	// sums
