@@ -33,6 +33,10 @@ namespace Common
 			if(endIx <= startIx+MinLength+3)
 				return null;
 
+			// Only samples startIx to endIx are analysed; result indices count from startIx.
+			optoData=optoData.Skip(startIx).Take(endIx-startIx+1).ToArray();
+			optoDataCount=optoData.Length;
+
 			float[] modulatedData=GetModulatedEmf(optoData,optoDataCount,AdcBit);
 			FindShiftAndDemodulate(modulatedData,downsample,
 				new float[]{1.0f,1.0f,1.0f,1.0f},out offsetV,

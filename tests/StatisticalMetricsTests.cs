@@ -48,6 +48,15 @@ namespace Common.Tests
 		}
 
 		[Fact]
+		public void Calculate_AnalysesOnlyTheRequestedSpan()
+		{
+			PointF[] outliers,extendedOutliers;
+			float[] result=Calculate(FourPhaseData(),SpikeSample+1,Count-1,false,out outliers,out extendedOutliers);
+			Assert.Equal(3000*0.057e-6,result[6],9);
+			Assert.Empty(outliers);
+		}
+
+		[Fact]
 		public void Calculate_RefusesShortOrOutOfRangeSpan()
 		{
 			PointF[] outliers,extendedOutliers;
