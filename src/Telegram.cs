@@ -14,7 +14,7 @@ namespace Common
 				
 		private static void UpdateCRC(byte b,ref UInt16 crc)
 		{
-			crc=((ushort)(crc ^ b));									// XOR in the byte
+			crc=(ushort)(crc ^ b);									// XOR in the byte
 			for (int i=0;i<8;i++)										// For each bit
 			{
 				bool flag=(crc&0x0001)!=0;								// Pick off bit
@@ -67,8 +67,7 @@ namespace Common
 
 			int N=enforcedLen!=0? enforcedLen: data.Length;
 			if(N<2) return false;
-			UInt16 crc=0;
-			crc=CalculateTelegramCRC(data,N);
+			UInt16 crc=CalculateTelegramCRC(data,N);
 			return data[N-2]==(byte)(crc&0xFF) && data[N-1]==(byte)(crc>>8);
 		}
 
@@ -79,8 +78,7 @@ namespace Common
 
 			int N=enforcedLen!=0? enforcedLen: data.Length-offset;
 			if(N<2)	return false;
-			UInt16 crc=0;
-			crc=CalculateTelegramCRC(offset,data,N);
+			UInt16 crc=CalculateTelegramCRC(offset,data,N);
 			return data[offset+N-2]==(byte)(crc&0xFF) && data[offset+N-1]==(byte)(crc>>8);
 		}
 
@@ -141,13 +139,13 @@ namespace Common
 			int ix=from;
 
 			sb.Append(intro);
-			sb.Append((dataLength).ToString());
+			sb.Append(dataLength.ToString());
 			sb.Append(" bytes:");
 			for(int ix1=0;ix1<dataLength;ix1++)
 			{
 				byte b=data[ix++];
 				sb.Append(" ");
-				sb.Append(((int)b).ToString("X2"));
+				sb.Append(b.ToString("X2"));
 			}
 			return sb.ToString();
 		}
@@ -160,13 +158,13 @@ namespace Common
 			int ix=from;
 
 			sb.Append(intro);
-			sb.Append((dataLength).ToString());
+			sb.Append(dataLength.ToString());
 			sb.Append(" bytes:");
 			for(int ix1=0;ix1<dataLength;ix1++)
 			{
 				byte b=data[ix++];
 				sb.Append(" ");
-				sb.Append(((int)b).ToString("X2"));
+				sb.Append(b.ToString("X2"));
 			}
 			return sb.ToString();
 		}
@@ -177,7 +175,7 @@ namespace Common
 			System.Text.StringBuilder sb=new System.Text.StringBuilder(80);
 
 			sb.Append(intro);
-			sb.Append((data.Length).ToString());
+			sb.Append(data.Length.ToString());
 			sb.Append(" bytes:");
 			foreach(char c in data)
 			{
