@@ -137,8 +137,7 @@ namespace Common
 		public static double CorrectionFromError(double measuredValue, double error)
 		{
 			double trueValue=measuredValue/(1.0+error/100.0);
-			double correction=trueValue-measuredValue;
-			return correction;
+			return trueValue-measuredValue;
 		}
 
 		/// <summary>
@@ -166,7 +165,7 @@ namespace Common
 		private static double GammaPi(double pi, double tau)
 		{
 			double sum=0.0;
-			for(int i=0; i<34; i++)
+			for(int i=0; i<wrn.Length; i++)
 			{
 				sum-=wrn[i]*wrI[i]*Math.Pow(7.1-pi,wrI[i]-1)*Math.Pow(tau-1.222, wrJ[i]);
 			}
@@ -176,7 +175,7 @@ namespace Common
 		private static double GammaTau(double pi, double tau)
 		{
 			double sum=0.0;
-			for(int i=0; i<34; i++)
+			for(int i=0; i<wrn.Length; i++)
 			{
 				sum+=wrn[i]*Math.Pow(7.1-pi,wrI[i])*wrJ[i]*Math.Pow(tau-1.222, wrJ[i]-1);
 			}
