@@ -88,7 +88,7 @@ namespace Common.Teldafen
         public decimal TimestampDec()
         {
             //    6  s Timestamp  Measured time value in 1/8192 s steps
-            return (decimal)this.TimestampExt / new decimal(8192);
+            return this.TimestampExt / 8192m;
         }
 
         public double VolumeDelta(double scalingFactor, OptoTelegramRaw previous)
