@@ -152,7 +152,7 @@ namespace Common
 			float[] kernel4, out float[] data4)
 		{
 
-			// определ€ет величину сдвига
+			// определяет величину сдвига
 			int SHIFT=GetShift(modulatedData.SubArray(0,MinLength));
 			data1=kernel1!=null? Demodulate(modulatedData,kernel1,SHIFT,downsample): null;
 			data2=kernel2!=null? Demodulate(modulatedData,kernel2,SHIFT,downsample): null;
