@@ -19,11 +19,11 @@ namespace Common
 		}
 	}
 	
+	/// <summary>
+	/// Process-wide session state; all members are static and nothing here locks them.
+	/// </summary>
 	public static class CurrentUser
 	{
-		/// <summary>
-		/// Process-wide session state; all members are static and nothing here locks them.
-		/// </summary>
 		public static int MinPasswdLength=0;
 		public static int PasswdExpirationPeriodDays=0;
 		public static DBSettings RemoteUsersDB=null;

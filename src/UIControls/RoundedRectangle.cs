@@ -136,12 +136,12 @@ namespace Common.UIControls
        }
        // This enumeration is used to indicate which corners
        // should be rounded in the rectangle
+       /// <summary>
+       /// Values are separate bits so that corners can be OR-ed together; All equals 15.
+       /// </summary>
        [Flags]
        public enum RectangleCorners
        {
-           /// <summary>
-           /// Values are separate bits so that corners can be OR-ed together; All equals 15.
-           /// </summary>
            None = 0,
            TopLeft = 1,
            TopRight = 2,
