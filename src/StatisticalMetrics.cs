@@ -128,7 +128,7 @@ namespace Common
 					kernel[i]/=sum;
 				for(int i=0;4*i+kernel.Length-1<optoDataCount;i++)
 				{
-					for(int j=0;j<kernel.Length;j++) sum1+=Convert.ToSingle(optoData[4*i+j].RefFlow)*kernel[j];
+					for(int j=0;j<kernel.Length;j++) sum1+=optoData[4*i+j].RefFlow*kernel[j];
 					retVal[i]=sum1;sum1=0;
 				}
 			}
